@@ -8,9 +8,9 @@ using UnityEngine.UI;
 /// </summary>
 public static class GameScene
 {
-    /// <summary>The UI panels and cut-scene objects that the trace names while they are active.</summary>
+    /// <summary>The UI panels and cut-scene objects that the trace names while they are shown.</summary>
     public static readonly string[] shown = {
-        "overlay", "ui-menu", "ui-main", "ui-boss", "ui-gameover", "restart-label", "ui-cut-scene",
+        "overlay", "ui-menu", "menu-label", "ui-main", "ui-boss", "ui-gameover", "restart-label", "ui-cut-scene",
         "got-treasure-text", "ui-credits", "player-xmark", "treasure", "egg", "egg-roll", "stone",
         "cut-scene-dino", "dino-xmark", "dino-egg",
     };

@@ -44,7 +44,11 @@ public static class Play
                 changes.Remove(change);
             }
             Host.Frame(frame);
-            frames++;
+            if (frames++ == 0)
+            {
+                var rect = Camera.main.rect;
+                trace.WriteLine(string.Format(CultureInfo.InvariantCulture, "camera rect=({0:0.000},{1:0.000},{2:0.000},{3:0.000})", rect.x, rect.y, rect.width, rect.height));
+            }
             if (frames * frame >= next - 1e-4f || Main.core.status != status)
             {
                 if (frames * frame >= next - 1e-4f) { next++; }
@@ -69,7 +73,14 @@ public static class Play
             Point(boss.transform.position), boss.GetComponent<Boss>().get_hp(),
             GameObject.Find("dino-factory").transform.childCount,
             GameObject.FindGameObjectsWithTag("arrow").Length,
-            string.Join(",", GameScene.shown.Where(name => GameObject.Find(name) != null)));
+            string.Join(",", GameScene.shown.Where(Shown)));
+    }
+
+    /// <summary>Active, and not scaled to nothing.</summary>
+    static bool Shown(string name)
+    {
+        var obj = GameObject.Find(name);
+        return obj != null && obj.transform.localScale.x != 0f;
     }
 
     static string Point(Vector3 p) => string.Format(CultureInfo.InvariantCulture, "({0:0.00},{1:0.00})", p.x, p.y);

@@ -136,9 +136,9 @@ public class BossVerticalLaser : MonoBehaviour
             }
             else
             {
-                // Checks the weapon object's children, but bullets are parented elsewhere, so this
-                // ends firing as soon as that child count is zero.
-                if (this.weapon_gameobj.transform.childCount == 0)
+                // Firing ends once every bullet has left the bullet container, so the laser stays
+                // active while its bullets still fall.
+                if (this.bullet_gameobj.transform.childCount == 0)
                 {
                     is_firing = false;
                 }
