@@ -24,8 +24,8 @@ public class GameTests
     public void Fire1_on_the_menu_fades_removes_the_menu_and_starts_the_intro()
     {
         var trace = Run("0.5 Fire1 1", "0.6 Fire1 0", "4 end");
-        Assert.Contains("status=menu ", trace[0]);
-        Assert.Contains("shown=ui-menu,", trace[0]);
+        Assert.Contains("status=menu ", trace[1]);
+        Assert.Contains("shown=ui-menu,", trace[1]);
         Assert.Contains("status=menuTransition", At(trace, "0.62"));
         Assert.Contains("shown=overlay,ui-menu,", At(trace, "1.00"));
         Assert.Contains("shown=overlay,treasure", At(trace, "2.00"));
