@@ -15,7 +15,8 @@ public static class Play
 {
     const float frame = 1f / 60f;
 
-    public static void Run(IEnumerable<string> input, TextWriter trace)
+    /// <summary>Plays the input and writes the trace; after_frame, where given, sees every frame.</summary>
+    public static void Run(IEnumerable<string> input, TextWriter trace, Action after_frame = null)
     {
         var changes = new List<(float seconds, string name, float value)>();
         float end = 0f;
@@ -44,6 +45,7 @@ public static class Play
                 changes.Remove(change);
             }
             Host.Frame(frame);
+            after_frame?.Invoke();
             if (frames++ == 0)
             {
                 var rect = Camera.main.rect;
