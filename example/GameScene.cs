@@ -135,7 +135,7 @@ public static class GameScene
         var trees = Make("trees", 0f, 0f);
         var tree = Prefab("tree", 1.2f, 2f);
         tree.AddComponent<TreeNode>();
-        foreach (var (y, offset) in new[] { (2.2f, 0f), (2.6f, 0.6f) })
+        foreach (var (y, offset) in new[] { (2.2f, 0f), (2.6f, 0.3f) })
         {
             var row = Make("tree-row", 0f, y, trees.transform, true, 4f);
             Sprite(row, 1.2f, 2f);

@@ -75,7 +75,7 @@ namespace UnityEngine
     /// <summary>Records the triggers it is given; there is no animation.</summary>
     public class Animator : Behaviour
     {
-        public readonly HashSet<string> triggers = new HashSet<string>();
+        internal readonly HashSet<string> triggers = new HashSet<string>();
         public void SetTrigger(string name) => triggers.Add(name);
         public void ResetTrigger(string name) => triggers.Remove(name);
         public void Rebind() => triggers.Clear();

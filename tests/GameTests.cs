@@ -56,6 +56,25 @@ public class GameTests
     }
 
     [Fact]
+    public void Stage1_counts_down_spawns_dinos_and_arrows_kill_them_as_the_backdrop_scrolls()
+    {
+        var trace = Run("0.5 Fire1 1", "0.6 Fire1 0", "4 Fire1 1", "4.1 Fire1 0", "9 Fire1 1", "9 Vertical 1",
+            "11 Vertical -1", "13 Vertical 0", "13 Horizontal -1", "17 end");
+        Assert.Contains("timer=\"28.63\" p1=(-0.03,1.49) alive p2=(0.00,5.60) dead boss=(3.20,6.50) hp=70 dinos=2 arrows=3", At(trace, "10.00"));
+        // Held to y -0.7…1.49 and the screen's side; arrows keep the dinos down to 5 while 9 have spawned.
+        Assert.Contains("p1=(-0.03,-0.70) alive p2=(0.00,5.60) dead boss=(3.20,6.50) hp=70 dinos=5", At(trace, "13.00"));
+        Assert.Contains("timer=\"21.63\" p1=(-5.92,-0.70) alive", At(trace, "17.00"));
+
+        var land = UnityEngine.GameObject.Find("land").transform.position.x;
+        Assert.InRange(land, 0.01f, 12.8f);
+        foreach (UnityEngine.Transform row in UnityEngine.GameObject.Find("trees").transform)
+        {
+            // 26 units of scrolling since the intro: only recycling keeps the row on and left of the screen.
+            Assert.All(row.Cast<UnityEngine.Transform>(), tree => Assert.InRange(tree.position.x, -12f, 7f));
+        }
+    }
+
+    [Fact]
     public void Player2_joins_and_player1_hit_beside_it_teleports_out_and_back()
     {
         var trace = RunFile("two-players.txt");
