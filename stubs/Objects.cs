@@ -10,7 +10,13 @@ namespace UnityEngine
 {
     public class Object
     {
-        public string name;
+        string object_name;
+        /// <summary>A component's name is its object's.</summary>
+        public string name
+        {
+            get => this is Component c ? c.gameObject.name : object_name;
+            set { if (this is Component c) { c.gameObject.name = value; } else { object_name = value; } }
+        }
         internal bool destroyed;
         internal virtual bool is_destroyed => destroyed;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using UnityEngine.Analytics;
 using Xunit;
 
@@ -65,13 +66,112 @@ public class GameTests
         Assert.Contains("p1=(-0.03,-0.70) alive p2=(0.00,5.60) dead boss=(3.20,6.50) hp=70 dinos=5", At(trace, "13.00"));
         Assert.Contains("timer=\"21.63\" p1=(-5.92,-0.70) alive", At(trace, "17.00"));
 
-        var land = UnityEngine.GameObject.Find("land").transform.position.x;
+        var land = GameObject.Find("land").transform.position.x;
         Assert.InRange(land, 0.01f, 12.8f);
-        foreach (UnityEngine.Transform row in UnityEngine.GameObject.Find("trees").transform)
+        foreach (Transform row in GameObject.Find("trees").transform)
         {
             // 26 units of scrolling since the intro: only recycling keeps the row on and left of the screen.
-            Assert.All(row.Cast<UnityEngine.Transform>(), tree => Assert.InRange(tree.position.x, -12f, 7f));
+            Assert.All(row.Cast<Transform>(), tree => Assert.InRange(tree.position.x, -12f, 7f));
         }
+    }
+
+    /// <summary>What one frame of example/win.txt showed.</summary>
+    record Seen(float time, Main.GameStatus status, int hp, Vector3 boss, float health_bar, bool laser_active,
+        int laser_bullets, bool blast_aiming, bool bomb_run, string music, float music_time, float music_volume, int dinos,
+        int up_arrows, float credits);
+
+    static List<Seen> won_frames;
+    static List<string> won_trace;
+    static List<string> won_events;
+
+    /// <summary>Plays example/win.txt once for the tests that read it.</summary>
+    static List<Seen> Won()
+    {
+        if (won_frames != null) { return won_frames; }
+        var frames = new List<Seen>();
+        var trace = new StringWriter();
+        float time = 0f;
+        Play.Run(File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "inputs", "win.txt")), trace, () =>
+        {
+            var main = Main.core;
+            var boss = main.boss_gameobj;
+            var music = main.GetComponent<AudioSource>();
+            var containers = GameObject.Find("dynamic-object").transform.Cast<Transform>();
+            frames.Add(new Seen(time += 1f / 60f, main.status, boss.GetComponent<Boss>().get_hp(), boss.transform.position,
+                GameObject.Find("boss-health")?.transform.localScale.x ?? -1f, boss.GetComponent<BossVerticalLaser>().is_active(),
+                containers.Where(c => c.name == "vertical-laser").Sum(c => c.childCount), boss.GetComponent<BossBlastShot>().is_aiming, boss.GetComponent<BossFloatingBomb>().is_firing,
+                music.isPlaying ? music.clip.name : "", music.time, music.volume, GameObject.Find("dino-factory").transform.childCount,
+                GameObject.FindGameObjectsWithTag("arrow").Count(a => a.name == "arrow-up(Clone)"),
+                GameObject.Find("credits")?.transform.position.y ?? -1f));
+        });
+        won_trace = trace.ToString().Split('\n').ToList();
+        won_events = Analytics.sent.Select(e => string.Join(" ", e.properties.Select(p => p.Key + "=" + p.Value).Prepend(e.name))).ToList();
+        return won_frames = frames;
+    }
+
+    [Fact]
+    public void Stage1_ends_at_0_with_dinos_leaving_and_the_boss_entrance()
+    {
+        var frames = Won();
+        var stage = frames.Where(f => f.status == Main.GameStatus.stage1).ToList();
+        // No dino spawns under 2 s left: from there the count only falls.
+        var last_two = frames.SkipWhile(f => f.time < stage.Last().time - 2f).TakeWhile(f => f.status == Main.GameStatus.stage1).ToList();
+        Assert.True(last_two.Zip(last_two.Skip(1)).All(pair => pair.Second.dinos <= pair.First.dinos));
+        Assert.Contains(won_trace, line => line.StartsWith("t=38.65 status=boss_appear timer=\"\""));
+
+        var entrance = frames.Where(f => f.status == Main.GameStatus.boss_appear).ToList();
+        // The stage music fades out first; only then does the boss descend.
+        Assert.True(entrance.TakeWhile(f => f.music == "bgm-stage").Zip(entrance.Skip(1)).All(pair => pair.Second.music_volume < pair.First.music_volume || pair.Second.music != "bgm-stage"));
+        Assert.All(entrance.TakeWhile(f => f.music == "bgm-stage"), f => Assert.Equal(6.5f, f.boss.y));
+        Assert.True(entrance.Last().dinos < entrance.First().dinos);
+
+        var fight = frames.First(f => f.status == Main.GameStatus.boss);
+        Assert.Equal(3.68f, fight.boss.y, 2);
+        Assert.Equal("bgm-boss", fight.music);
+        Assert.InRange(fight.music_time, 34.525f, 34.6f);
+        Assert.Contains("ui-main,ui-boss", won_trace.First(line => line.Contains("status=boss ")));
+    }
+
+    [Fact]
+    public void The_boss_fights_with_its_weapons_and_makes_the_bomb_run_at_half_health()
+    {
+        var fight = Won().Where(f => f.status == Main.GameStatus.boss).ToList();
+        Assert.All(fight, f => Assert.Equal(f.hp / 70f, f.health_bar, 3));
+        Assert.Contains(fight, f => f.up_arrows > 0);
+        Assert.Contains(fight, f => f.laser_bullets > 0);
+        Assert.Contains(fight, f => f.blast_aiming);
+        // The laser stays active while any of its bullets still falls.
+        Assert.DoesNotContain(fight, f => f.laser_bullets > 0 && !f.laser_active);
+
+        // At 35 hp the boss turns invincible and makes the bomb run: off the left edge and back in
+        // from the right, twice, then back where it started, followed by a blast shot.
+        var run = fight.SkipWhile(f => f.hp > 35).SkipWhile(f => !f.bomb_run).TakeWhile(f => f.bomb_run).ToList();
+        Assert.All(run, f => Assert.Equal(35, f.hp));
+        Assert.Equal(2, run.Zip(run.Skip(1)).Count(pair => pair.Second.boss.x - pair.First.boss.x > 6f));
+        var back = fight[fight.IndexOf(run.Last()) + 1];
+        Assert.Equal(run[0].boss.x, back.boss.x, 1);
+        Assert.True(back.blast_aiming);
+    }
+
+    [Fact]
+    public void The_defeated_boss_drifts_off_and_the_ending_and_credits_lead_back_to_the_menu()
+    {
+        var frames = Won();
+        Assert.Equal(new[] { "won mode=2P player1_spawn_count=0 player2_spawn_count=2 game_version=" + Application.version }, won_events);
+        var fade = frames.Where(f => f.status == Main.GameStatus.boss_fade_out).ToList();
+        Assert.All(fade, f => Assert.Equal(0, f.hp));
+        Assert.True(fade.Last().boss.x > 6.2f + 2.4f);
+        Assert.Equal("", fade.Last().music);
+        Assert.Equal(new[] { Main.GameStatus.boss, Main.GameStatus.boss_fade_out, Main.GameStatus.ending, Main.GameStatus.menu },
+            frames.Select(f => f.status).SkipWhile(s => s != Main.GameStatus.boss).Distinct());
+
+        var ending = won_trace.Where(line => line.Contains("status=ending")).ToList();
+        var order = new[] { "p1=(0.00,0.00)", "stone", "egg-roll", "dino-egg", "ui-credits" };
+        var firsts = order.Select(part => ending.FindIndex(line => line.Contains(part))).ToList();
+        Assert.DoesNotContain(-1, firsts);
+        Assert.Equal(firsts.OrderBy(i => i), firsts);
+        Assert.True(frames.Where(f => f.status == Main.GameStatus.ending).Max(f => f.credits) >= 40f);
+        Assert.StartsWith("status=menu", won_trace.Last(line => line.Length > 0).Split(' ')[1]);
     }
 
     [Fact]
@@ -93,7 +193,7 @@ public class GameTests
         var trace = RunFile("gameover.txt");
         var events = Analytics.sent.Select(e => string.Join(" ", e.properties.Select(p => p.Key + "=" + p.Value).Prepend(e.name)));
         Assert.Equal(new[] {
-            "gameover stage=one timer=22 mode=1P player1_spawn_count=0 player2_spawn_count=0 boss_hp=70 game_version=" + UnityEngine.Application.version,
+            "gameover stage=one timer=22 mode=1P player1_spawn_count=0 player2_spawn_count=0 boss_hp=70 game_version=" + Application.version,
             "gameover_controller_type joystick=Pad One",
             "retry" }, events);
         Assert.Contains("status=gameover timer=\"21.15\"", At(trace, "17.50"));
