@@ -78,7 +78,7 @@ public class GameTests
     /// <summary>What one frame of example/win.txt showed.</summary>
     record Seen(float time, Main.GameStatus status, int hp, Vector3 boss, float health_bar, bool laser_active,
         int laser_bullets, bool blast_aiming, bool bomb_run, string music, float music_time, float music_volume, int dinos,
-        int up_arrows, float credits);
+        int up_arrows, float credits, float clouds);
 
     static List<Seen> won_frames;
     static List<string> won_trace;
@@ -102,7 +102,8 @@ public class GameTests
                 containers.Where(c => c.name == "vertical-laser").Sum(c => c.childCount), boss.GetComponent<BossBlastShot>().is_aiming, boss.GetComponent<BossFloatingBomb>().is_firing,
                 music.isPlaying ? music.clip.name : "", music.time, music.volume, GameObject.Find("dino-factory").transform.childCount,
                 GameObject.FindGameObjectsWithTag("arrow").Count(a => a.name == "arrow-up(Clone)"),
-                GameObject.Find("credits")?.transform.position.y ?? -1f));
+                GameObject.Find("credits")?.transform.position.y ?? -1f,
+                GameObject.FindGameObjectsWithTag("Untagged").Where(o => o.name == "cloud").Max(o => o.transform.position.x)));
         });
         won_trace = trace.ToString().Split('\n').ToList();
         won_events = Analytics.sent.Select(e => string.Join(" ", e.properties.Select(p => p.Key + "=" + p.Value).Prepend(e.name))).ToList();
@@ -118,6 +119,10 @@ public class GameTests
         var last_two = frames.SkipWhile(f => f.time < stage.Last().time - 2f).TakeWhile(f => f.status == Main.GameStatus.stage1).ToList();
         Assert.True(last_two.Zip(last_two.Skip(1)).All(pair => pair.Second.dinos <= pair.First.dinos));
         Assert.Contains(won_trace, line => line.StartsWith("t=38.65 status=boss_appear timer=\"\""));
+
+        // Clouds drift right and come back from the left edge once they leave the screen.
+        Assert.All(frames, f => Assert.True(f.clouds < 6.22f + 0.8f + 0.01f));
+        Assert.Contains(frames, f => f.clouds > 6f);
 
         var entrance = frames.Where(f => f.status == Main.GameStatus.boss_appear).ToList();
         // The stage music fades out first; only then does the boss descend.
@@ -202,6 +207,20 @@ public class GameTests
         Assert.EndsWith("shown=ui-main,ui-gameover,restart-label", At(trace, "19.00"));
         Assert.Contains("p1=(5.23,0.00) alive p2=(0.00,5.60) dead boss=(3.20,6.50) hp=70 dinos=0 arrows=0 shown=", At(trace, "20.00"));
         Assert.Contains("status=stage1 timer=\"29.98\"", At(trace, "22.65"));
+    }
+
+    [Fact]
+    public void Game_over_in_the_boss_fight_reports_the_boss_stage_and_no_timer()
+    {
+        // example/win.txt up to the fight, then player 1 stands still.
+        var input = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "inputs", "win.txt"))
+            .Where(line => line.StartsWith("#") || float.Parse(line.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture) < 50f);
+        Run(input.Concat(new[] { "50 Horizontal 0", "50 Vertical 0", "62 end" }).ToArray());
+        var (name, properties) = Analytics.sent.Single();
+        Assert.Equal("gameover", name);
+        Assert.Equal("boss", properties["stage"]);
+        Assert.Equal(-1, properties["timer"]);
+        Assert.Equal("2P", properties["mode"]);
     }
 
     [Fact]
