@@ -20,9 +20,12 @@ public class GameTests
         return trace.ToString().Split('\n').Where(line => line.Length > 0).ToList();
     }
 
-    /// <summary>Plays one of example/'s input files.</summary>
-    static List<string> RunFile(string name) =>
-        Run(File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "inputs", name)));
+    /// <summary>One of example/'s input files.</summary>
+    static string[] Input(string name) => File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "inputs", name));
+
+    /// <summary>The analytics events sent, one line each.</summary>
+    static List<string> Events() =>
+        Analytics.sent.Select(e => string.Join(" ", e.properties.Select(p => p.Key + "=" + p.Value).Prepend(e.name))).ToList();
 
     static string At(List<string> trace, string time) => trace.First(line => line.StartsWith("t=" + time + " "));
 
@@ -91,7 +94,7 @@ public class GameTests
         var frames = new List<Seen>();
         var trace = new StringWriter();
         float time = 0f;
-        Play.Run(File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "inputs", "win.txt")), trace, () =>
+        Play.Run(Input("win.txt"), trace, () =>
         {
             var main = Main.core;
             var boss = main.boss_gameobj;
@@ -106,7 +109,7 @@ public class GameTests
                 GameObject.FindGameObjectsWithTag("Untagged").Where(o => o.name == "cloud").Max(o => o.transform.position.x)));
         });
         won_trace = trace.ToString().Split('\n').ToList();
-        won_events = Analytics.sent.Select(e => string.Join(" ", e.properties.Select(p => p.Key + "=" + p.Value).Prepend(e.name))).ToList();
+        won_events = Events();
         return won_frames = frames;
     }
 
@@ -182,7 +185,7 @@ public class GameTests
     [Fact]
     public void Player2_joins_and_player1_hit_beside_it_teleports_out_and_back()
     {
-        var trace = RunFile("two-players.txt");
+        var trace = Run(Input("two-players.txt"));
         Assert.Contains("p2=(0.00,-0.00) alive", At(trace, "11.00"));
         Assert.Contains("p2=(-4.00,1.49) alive", At(trace, "13.00"));
         Assert.Contains("arrows=3", At(trace, "14.00"));
@@ -195,12 +198,11 @@ public class GameTests
     [Fact]
     public void Game_over_freezes_reports_and_retries_into_stage1()
     {
-        var trace = RunFile("gameover.txt");
-        var events = Analytics.sent.Select(e => string.Join(" ", e.properties.Select(p => p.Key + "=" + p.Value).Prepend(e.name)));
+        var trace = Run(Input("gameover.txt"));
         Assert.Equal(new[] {
             "gameover stage=one timer=22 mode=1P player1_spawn_count=0 player2_spawn_count=0 boss_hp=70 game_version=" + Application.version,
             "gameover_controller_type joystick=Pad One",
-            "retry" }, events);
+            "retry" }, Events());
         Assert.Contains("status=gameover timer=\"21.15\"", At(trace, "17.50"));
         Assert.Contains("status=gameover timer=\"21.15\"", At(trace, "18.00"));
         Assert.EndsWith("shown=ui-main,ui-gameover", At(trace, "18.00"));
@@ -213,8 +215,7 @@ public class GameTests
     public void Game_over_in_the_boss_fight_reports_the_boss_stage_and_no_timer()
     {
         // example/win.txt up to the fight, then player 1 stands still.
-        var input = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "inputs", "win.txt"))
-            .Where(line => line.StartsWith("#") || float.Parse(line.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture) < 50f);
+        var input = Input("win.txt").Where(line => line.StartsWith("#") || float.Parse(line.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture) < 50f);
         Run(input.Concat(new[] { "50 Horizontal 0", "50 Vertical 0", "62 end" }).ToArray());
         var (name, properties) = Analytics.sent.Single();
         Assert.Equal("gameover", name);
