@@ -57,7 +57,7 @@ namespace UnityEngine
         internal Bounds bounds => GetComponent<SpriteRenderer>()?.bounds ?? new Bounds(transform.position, Vector3.zero);
     }
 
-    public enum ForceMode2D { Force, Impulse }
+    public enum ForceMode2D { Impulse }
 
     /// <summary>No gravity; the physics step moves its object by its velocity.</summary>
     public class Rigidbody2D : Component
@@ -65,11 +65,9 @@ namespace UnityEngine
         public Vector2 velocity;
         public float mass = 1f;
 
-        public void AddForce(Vector2 force, ForceMode2D mode)
-        {
-            float scale = mode == ForceMode2D.Impulse ? 1f / mass : Host.fixed_step / mass;
-            velocity = new Vector2(velocity.x + force.x * scale, velocity.y + force.y * scale);
-        }
+        /// <summary>An impulse: adds force / mass to the velocity.</summary>
+        public void AddForce(Vector2 force, ForceMode2D mode) =>
+            velocity = new Vector2(velocity.x + force.x / mass, velocity.y + force.y / mass);
     }
 
     /// <summary>Records the triggers it is given; there is no animation.</summary>

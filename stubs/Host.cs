@@ -11,7 +11,7 @@ namespace StandIn
 {
     public static class Host
     {
-        internal const float fixed_step = 0.02f;
+        const float fixed_step = 0.02f;
 
         internal class Invoke
         {

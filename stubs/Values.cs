@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public override string ToString() => $"({x:0.00}, {y:0.00})";
     }
 
     public struct Vector3
@@ -37,7 +36,6 @@ namespace UnityEngine
         public static Vector3 operator *(float d, Vector3 a) => a * d;
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
-        public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
     }
 
     /// <summary>A rotation in 2D: an angle in degrees about z.</summary>
@@ -95,12 +93,11 @@ namespace UnityEngine
 
     public static class Time
     {
-        static float scale = 1f;
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         internal static float unscaledTime;
-        public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }
+        public static float timeScale { get; set; } = 1f;
     }
 
     public static class Screen
