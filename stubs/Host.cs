@@ -151,11 +151,14 @@ namespace StandIn
 
         static bool Running(MonoBehaviour b) => !b.is_destroyed && b.enabled && b.gameObject.in_scene && b.gameObject.activeInHierarchy;
 
-        static void SendAll(string message, bool started_only = true)
+        static void SendAll(string message, bool started_only = true) => SendTo(Live<MonoBehaviour>(), message, started_only);
+
+        /// <summary>Sends the message to each of the scripts that is running (and started, where asked).</summary>
+        static void SendTo(IEnumerable<MonoBehaviour> scripts, string message, bool started_only, params object[] args)
         {
-            foreach (var b in Live<MonoBehaviour>())
+            foreach (var b in scripts.ToList())
             {
-                if ((b.started || !started_only) && Running(b)) { Send(b, message); }
+                if ((b.started || !started_only) && Running(b)) { Send(b, message, args); }
             }
         }
 
@@ -253,18 +256,10 @@ namespace StandIn
             }
             foreach (var (a, b) in touching.Where(pair => !contacts.Contains(pair)).ToList())
             {
-                Trigger(a, b);
-                Trigger(b, a);
+                SendTo(a.gameObject.components.OfType<MonoBehaviour>(), "OnTriggerEnter2D", true, b);
+                SendTo(b.gameObject.components.OfType<MonoBehaviour>(), "OnTriggerEnter2D", true, a);
             }
             contacts = touching;
-        }
-
-        static void Trigger(Collider2D self, Collider2D other)
-        {
-            foreach (var b in self.gameObject.components.OfType<MonoBehaviour>().ToList())
-            {
-                if (b.started && Running(b)) { Send(b, "OnTriggerEnter2D", other); }
-            }
         }
 
         static void RunInvokes()
@@ -288,10 +283,7 @@ namespace StandIn
                 bool was_visible = sprite.visible;
                 sprite.visible = sprite.enabled && sprite.bounds.Overlaps(view);
                 if (!was_visible || sprite.visible || !sprite.enabled) { continue; }
-                foreach (var b in sprite.gameObject.components.OfType<MonoBehaviour>().ToList())
-                {
-                    if (Running(b)) { Send(b, "OnBecameInvisible"); }
-                }
+                SendTo(sprite.gameObject.components.OfType<MonoBehaviour>(), "OnBecameInvisible", false);
             }
         }
 
