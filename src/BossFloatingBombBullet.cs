@@ -48,7 +48,7 @@ public class BossFloatingBombBullet : MonoBehaviour
 
             if (hp == 0)
             {
-                audio_source.PlayOneShot(sound_dead);
+                AudioSource.PlayClipAtPoint(sound_dead, transform.position);
                 Destroy(this.gameObject);
             }
             else

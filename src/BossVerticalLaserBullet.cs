@@ -31,8 +31,7 @@ public class BossVerticalLaserBullet : MonoBehaviour
 
     public void Mirrored(bool value)
     {
-        // A phase of PI makes the swing the exact opposite of its partner; the argument is
-        // ignored.
-        start_position = Mathf.PI;
+        // A phase of PI makes the swing the exact opposite of its unmirrored partner.
+        start_position = value ? Mathf.PI : 0f;
     }
 }

@@ -157,6 +157,7 @@ public class Player : MonoBehaviour
             }
             else {
                 is_dead = true;
+                CancelInvoke("ShootArrow");
                 set_animation("die");
                 Main.core.is_gameover = true;
             }

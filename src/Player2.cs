@@ -159,6 +159,7 @@ public class Player2 : MonoBehaviour
             }
             else {
                 is_dead = true;
+                CancelInvoke("ShootArrow");
                 set_animation("die");
                 Main.core.is_gameover = true;
             }

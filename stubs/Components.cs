@@ -109,6 +109,9 @@ namespace UnityEngine
         /// <summary>Plays the clip over whatever plays; there is no sound to mix, so nothing changes.</summary>
         public void PlayOneShot(AudioClip clip) { }
 
+        /// <summary>Plays the clip from a place of its own, so it outlives the caller; nothing to mix here either.</summary>
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
+
         internal void Advance(float seconds)
         {
             if (!isPlaying) { return; }

@@ -209,6 +209,11 @@ public class GameTests
         Assert.EndsWith("shown=ui-main,ui-gameover,restart-label", At(trace, "19.00"));
         Assert.Contains("p1=(5.23,0.00) alive p2=(0.00,5.60) dead boss=(3.20,6.50) hp=70 dinos=0 arrows=0 shown=", At(trace, "20.00"));
         Assert.Contains("status=stage1 timer=\"29.98\"", At(trace, "22.65"));
+
+        // Fire1 still held when the fireball hits: the dead archer shoots no more, not even in that frame.
+        var held = Run("0.5 Fire1 1", "0.6 Fire1 0", "4 Fire1 1", "4.1 Fire1 0", "10 Fire1 1", "18 end");
+        Assert.Contains("dinos=13 arrows=3 shown=ui-main", At(held, "17.00"));
+        Assert.Contains("status=gameover timer=\"21.02\" p1=(-0.03,0.00) dead p2=(0.00,5.60) dead boss=(3.20,6.50) hp=70 dinos=13 arrows=3", At(held, "17.63"));
     }
 
     [Fact]
