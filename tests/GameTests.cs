@@ -17,8 +17,10 @@ public class GameTests
     {
         var trace = new StringWriter();
         Play.Run(input, trace);
-        return trace.ToString().Split('\n').Where(line => line.Length > 0).ToList();
+        return Lines(trace);
     }
+
+    static List<string> Lines(StringWriter trace) => trace.ToString().Split('\n').Where(line => line.Length > 0).ToList();
 
     /// <summary>One of example/'s input files.</summary>
     static string[] Input(string name) => File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "inputs", name));
@@ -108,7 +110,7 @@ public class GameTests
                 GameObject.Find("credits")?.transform.position.y ?? -1f,
                 GameObject.FindGameObjectsWithTag("Untagged").Where(o => o.name == "cloud").Max(o => o.transform.position.x)));
         });
-        won_trace = trace.ToString().Split('\n').ToList();
+        won_trace = Lines(trace);
         won_events = Events();
         return won_frames = frames;
     }
@@ -179,7 +181,7 @@ public class GameTests
         Assert.DoesNotContain(-1, firsts);
         Assert.Equal(firsts.OrderBy(i => i), firsts);
         Assert.True(frames.Where(f => f.status == Main.GameStatus.ending).Max(f => f.credits) >= 40f);
-        Assert.StartsWith("status=menu", won_trace.Last(line => line.Length > 0).Split(' ')[1]);
+        Assert.StartsWith("status=menu", won_trace.Last().Split(' ')[1]);
     }
 
     [Fact]
