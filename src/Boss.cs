@@ -210,10 +210,10 @@ public class Boss : MonoBehaviour
                 // the view.
                 Vector2 boundary = Camera.main.pixelRect.size;
                 Vector2 point = (Vector2)Camera.main.ScreenToWorldPoint(boundary);
-                float camera_left_bound = point.x;
+                float camera_right_bound = point.x;
 
                 // Keep drifting right until the sprite has moved a full width past the right edge.
-                if (transform.position.x - halfWidth * 2 < camera_left_bound)
+                if (transform.position.x - halfWidth * 2 < camera_right_bound)
                 {
                     transform.position += Vector3.right * Time.deltaTime * 1.2f;
                     transform.position += Vector3.down * Time.deltaTime * 0.1f;

@@ -16,8 +16,8 @@ public class CloudScroller : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update() {
-		Vector3 Left = Vector3.right; //Actually you want to go right, because the camera moves left
-		transform.position += Left * Time.deltaTime * scrollSpeed;
+		//Actually you want to go right, because the camera moves left
+		transform.position += Vector3.right * Time.deltaTime * scrollSpeed;
 	}
 
 	void OnBecameInvisible() {
@@ -27,11 +27,11 @@ public class CloudScroller : MonoBehaviour {
 		Vector2 cameraPixelRightUpCorner = Camera.main.pixelRect.size;
 		// Negating the world x of the screen's top-right corner gives the left edge only while the
 		// camera is centred on x = 0.
-		float camrigleft = Camera.main.ScreenToWorldPoint(cameraPixelRightUpCorner).x * -1;
+		float camera_left_bound = Camera.main.ScreenToWorldPoint(cameraPixelRightUpCorner).x * -1;
 		var pos = gameObject.transform.position;
 		// Respawn fully past the left edge (half the sprite plus a random 0.5 to 2 gap) so the
 		// cloud drifts back in from off screen.
-		pos.x = camrigleft - halfWidth - Random.Range(0.5f, 2.0f);
+		pos.x = camera_left_bound - halfWidth - Random.Range(0.5f, 2.0f);
 		gameObject.transform.position = pos;
 		RandomizeSpeed();
 	}

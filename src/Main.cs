@@ -98,19 +98,19 @@ public class Main : MonoBehaviour
         if (normal_controlling) {
             // Player 1 can respawn whenever it is fully dead and not already teleporting. Each
             // respawn is counted for analytics.
-            bool p1_reipan = (
+            bool p1_respawn = (
                 CrossPlatformInputManager.GetButtonUp("Fire1") &&
                 !player1.is_alive &&
                 !player1.is_teleporting_in &&
                 !player1.is_teleporting_out
             );
-            if (p1_reipan) {
+            if (p1_respawn) {
                 player1_spawn_count += 1;
                 player1.teleport_in();
             }
 
             // 2P 何度でも
-            bool p2_reipan = (
+            bool p2_respawn = (
                 (
                     CrossPlatformInputManager.GetButtonUp("Fire2")
                     || CrossPlatformInputManager.GetButtonUp("Jump")
@@ -119,7 +119,7 @@ public class Main : MonoBehaviour
                 && !player2.is_teleporting_in
                 && !player2.is_teleporting_out
             );
-            if (p2_reipan) {
+            if (p2_respawn) {
                 // A single player 2 join marks the run as 2P for analytics until the next reset.
                 player2_mode = true;
                 player2_spawn_count += 1;

@@ -15,11 +15,11 @@ public class TreeScroller : MonoBehaviour {
 
     // Find the right edge of screen in world space
     Vector2 scr = Camera.main.pixelRect.size;
-    Vector2 min_b = (Vector2) Camera.main.ScreenToWorldPoint(scr);
+    Vector2 max_b = (Vector2) Camera.main.ScreenToWorldPoint(scr);
 
-    float x_pos = min_b.x + x_offset;
+    float x_pos = max_b.x + x_offset;
     // Mirrors the right edge, assuming the camera is centred on x=0.
-    float end = min_b.x * -1.0f;
+    float end = max_b.x * -1.0f;
     TreeNode prev = null;
 
     // Create a cluster of trees
