@@ -209,7 +209,7 @@ public class Boss : MonoBehaviour
                 // The top-right screen corner converted to world space gives the right edge x of
                 // the view.
                 Vector2 boundary = Camera.main.pixelRect.size;
-                Vector2 point = (Vector2)Camera.main.ScreenToWorldPoint(boundary);
+                Vector2 point = Camera.main.ScreenToWorldPoint(boundary);
                 float camera_right_bound = point.x;
 
                 // Keep drifting right until the sprite has moved a full width past the right edge.
@@ -293,7 +293,7 @@ public class Boss : MonoBehaviour
             new_position.x -= x_float_speed_max * Time.deltaTime;
 
             Vector2 boundary = Camera.main.pixelRect.size;
-            Vector2 point = (Vector2)Camera.main.ScreenToWorldPoint(boundary);
+            Vector2 point = Camera.main.ScreenToWorldPoint(boundary);
             // Mirrors the right edge to get the left edge, which assumes the camera is centred on
             // x = 0.
             float camera_left_bound = point.x * (-1);

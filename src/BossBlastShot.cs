@@ -35,7 +35,7 @@ public class BossBlastShot : MonoBehaviour
         weapon_gameobj.name = "blast-shot";
         weapon_gameobj.transform.parent = this.transform;
 
-        audio_source = weapon_gameobj.AddComponent<AudioSource>() as AudioSource;
+        audio_source = weapon_gameobj.AddComponent<AudioSource>();
 
         laserBeam = weapon_gameobj.AddComponent<LineRenderer>();
         laserBeam.positionCount = 0;
@@ -176,7 +176,7 @@ public class BossBlastShot : MonoBehaviour
      
         float speed = Random.Range(3f, 9f);
 
-        GameObject bullet = (GameObject)Instantiate(bullet_type, offset, this.transform.rotation);
+        GameObject bullet = Instantiate(bullet_type, offset, this.transform.rotation);
         bullet.transform.parent = bullet_gameobj.transform;
         bullet.GetComponent<Rigidbody2D>().AddForce(direction * speed, ForceMode2D.Impulse);
     }

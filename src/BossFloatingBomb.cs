@@ -29,7 +29,7 @@ public class BossFloatingBomb : MonoBehaviour
         weapon_gameobj.name = "floating-bomb";
         weapon_gameobj.transform.parent = this.transform;
 
-        audio_source = weapon_gameobj.AddComponent<AudioSource>() as AudioSource;
+        audio_source = weapon_gameobj.AddComponent<AudioSource>();
         this.audio_source.volume = 0.2f;
 
         init();
@@ -101,7 +101,7 @@ public class BossFloatingBomb : MonoBehaviour
         offset.z = 1f;
 
         float speed = 0.4f;
-        GameObject bullet = (GameObject)Instantiate(bullet_type, offset, this.transform.rotation);
+        GameObject bullet = Instantiate(bullet_type, offset, this.transform.rotation);
         bullet.transform.parent = bullet_gameobj.transform;
         bullet.GetComponent<Rigidbody2D>().AddForce(Vector3.down * speed, ForceMode2D.Impulse);
 

@@ -28,7 +28,7 @@ public class BossFloatingBombBullet : MonoBehaviour
 	void Update ()
     {
         Vector2 boundary = Camera.main.pixelRect.size;
-        Vector2 point = (Vector2)Camera.main.ScreenToWorldPoint(boundary);
+        Vector2 point = Camera.main.ScreenToWorldPoint(boundary);
         // The left edge is taken as the negative of the right edge, assuming a camera centred on x
         // = 0.
         float camera_left_bound = point.x * (-1);

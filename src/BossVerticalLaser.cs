@@ -43,7 +43,7 @@ public class BossVerticalLaser : MonoBehaviour
         laserBeam.endColor = Color.red;
         laserBeam.startWidth = 0.02f;
 
-        audio_source = weapon_gameobj.AddComponent<AudioSource>() as AudioSource;
+        audio_source = weapon_gameobj.AddComponent<AudioSource>();
 
         bullet_gameobj = new GameObject();
         bullet_gameobj.name = "vertical-laser";
@@ -125,11 +125,11 @@ public class BossVerticalLaser : MonoBehaviour
                     new_pos.x = new_pos.x - 0.5f;
                     new_pos.y -= 0.6f;
 
-                    GameObject bullet = (GameObject)Instantiate(bullet_type, new_pos, this.transform.rotation);
+                    GameObject bullet = Instantiate(bullet_type, new_pos, this.transform.rotation);
                     bullet.transform.parent = bullet_gameobj.transform;
 
                     new_pos.x += 1f;
-                    GameObject bullet2 = (GameObject)Instantiate(bullet_type, new_pos, this.transform.rotation);
+                    GameObject bullet2 = Instantiate(bullet_type, new_pos, this.transform.rotation);
                     bullet2.transform.parent = bullet_gameobj.transform;
                     bullet2.GetComponent<BossVerticalLaserBullet>().Mirrored(true);
                 }

@@ -28,7 +28,7 @@ public class Bow : MonoBehaviour
         Vector3 offset = transform.position;
         offset.y = offset.y - 0.1f;
 
-        GameObject arrow_GO = (GameObject)Instantiate(type_arrow, offset, transform.rotation);
+        GameObject arrow_GO = Instantiate(type_arrow, offset, transform.rotation);
         arrow_GO.transform.parent = parent.transform;
         arrow_GO.GetComponent<Rigidbody2D>().AddForce(transform.right * arrowSpeed, ForceMode2D.Impulse);
     }
@@ -37,7 +37,7 @@ public class Bow : MonoBehaviour
     {
         if (arrow_up_cooldown == 0f)
         {
-            GameObject arrow_GO = (GameObject) Instantiate(type_arrow_up, transform.position, transform.rotation);
+            GameObject arrow_GO = Instantiate(type_arrow_up, transform.position, transform.rotation);
             arrow_GO.transform.parent = parent.transform;
             arrow_GO.GetComponent<Rigidbody2D>().AddForce(transform.up * arrowSpeed, ForceMode2D.Impulse);
             arrow_up_cooldown = 0.2f;

@@ -8,7 +8,7 @@ public class CameraAspect : MonoBehaviour
 	void Start ()
     {
         float target_aspect = 16.0f / 9.0f;
-        float window_aspect = (float)Screen.width / (float)Screen.height;
+        float window_aspect = (float)Screen.width / Screen.height;
         // Below 1 the window is narrower than 16:9, so bars go top and bottom; e.g. 4:3 gives 0.75
         // height, offset 0.125.
         float scale_height = window_aspect / target_aspect;

@@ -34,8 +34,8 @@ public class DinoFactory : MonoBehaviour
 
         // Turning the camera's pixel size into a world point gives the right edge of the screen.
         // Adding the sprite's half width makes dinos start fully off screen.
-        var bounds = ((Vector2)Camera.main.pixelRect.size);
-        var w = ((Vector2)Camera.main.ScreenToWorldPoint(bounds)).x;
+        var bounds = Camera.main.pixelRect.size;
+        var w = Camera.main.ScreenToWorldPoint(bounds).x;
         var extent = dino_type.GetComponent<SpriteRenderer>().bounds.extents.x;
         spawn_position_x = w + extent;
 
@@ -120,7 +120,7 @@ public class DinoFactory : MonoBehaviour
         var parent = transform;
         var rotation = transform.rotation;
 
-        var dino = Instantiate(dino_type, position, rotation, parent) as GameObject;
+        var dino = Instantiate(dino_type, position, rotation, parent);
         if (attack_enabled) {
             dino.GetComponent<Dino>().enable_AI();
         }

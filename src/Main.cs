@@ -404,7 +404,7 @@ public class Main : MonoBehaviour
             stage1_timer -= Time.deltaTime;
             // The displayed whole second is rounded up and never goes below 0. For example, 12.3 s
             // left shows as 13.
-            stage1_timer_int = Math.Max(0, (int)Mathf.CeilToInt(stage1_timer));
+            stage1_timer_int = Math.Max(0, Mathf.CeilToInt(stage1_timer));
             if (stage1_timer > 0f) {
                 foreach (GameObject label in stage1_timerLabels) {
                     label.GetComponent<Text>().text = stage1_timer.ToString("0.00");
@@ -435,11 +435,10 @@ public class Main : MonoBehaviour
         // are skipped.
         foreach(string name in names){
             if (!string.IsNullOrEmpty(name)){
-                string _event_name = event_name;
                 var event_properties = new Dictionary<string, object> {
                     { "joystick", name }
                 };
-                Analytics.CustomEvent(_event_name, event_properties);
+                Analytics.CustomEvent(event_name, event_properties);
             }
         }
     }

@@ -51,10 +51,10 @@ public class Player : MonoBehaviour
     public void init() {
         var extent = GetComponent<SpriteRenderer>().bounds.extents.x;
 
-        var bounds = ((Vector2)Camera.main.pixelRect.size);
+        var bounds = Camera.main.pixelRect.size;
         // The world x of the right screen edge is negated to get the left edge. The half width is
         // added so the sprite stays fully inside, and maxX mirrors minX about 0.
-        var w = ((Vector2)Camera.main.ScreenToWorldPoint(bounds)).x * -1f;
+        var w = Camera.main.ScreenToWorldPoint(bounds).x * -1f;
         minX = w + extent;
         maxX = minX * -1f;
 
@@ -97,8 +97,8 @@ public class Player : MonoBehaviour
         }
 
         if (is_teleporting_out) {
-            var bounds = ((Vector2)Camera.main.pixelRect.size);
-            var w = ((Vector2)Camera.main.ScreenToWorldPoint(bounds));
+            var bounds = Camera.main.pixelRect.size;
+            var w = Camera.main.ScreenToWorldPoint(bounds);
             // The player rises until it is 0.6 above the top edge. This matches where Player2.init
             // parks player 2 when it is off screen.
             if (transform.position.y < w.y + 0.6f) {
@@ -222,8 +222,8 @@ public class Player : MonoBehaviour
         can_move = false;
         is_teleporting_in = true;
 
-        var bounds = ((Vector2)Camera.main.pixelRect.size);
-        var w = ((Vector2)Camera.main.ScreenToWorldPoint(bounds));
+        var bounds = Camera.main.pixelRect.size;
+        var w = Camera.main.ScreenToWorldPoint(bounds);
 
         // The player appears at x 0 on the top screen edge, wherever it was when it died.
         Vector3 position = new Vector3(0, w.y, 0);

@@ -49,10 +49,10 @@ public class Player2 : MonoBehaviour
     public void init() {
         var extent = GetComponent<SpriteRenderer>().bounds.extents.x;
 
-        var bounds = ((Vector2)Camera.main.pixelRect.size);
+        var bounds = Camera.main.pixelRect.size;
         // The camera point is kept whole because its y is also needed for where player 2 is
         // parked.
-        var _w = ((Vector2)Camera.main.ScreenToWorldPoint(bounds));
+        var _w = Camera.main.ScreenToWorldPoint(bounds);
         var w = _w.x * -1f;
         minX = w + extent;
         maxX = minX * -1f;
@@ -100,8 +100,8 @@ public class Player2 : MonoBehaviour
         }
 
         if (is_teleporting_out) {
-            var bounds = ((Vector2)Camera.main.pixelRect.size);
-            var w = ((Vector2)Camera.main.ScreenToWorldPoint(bounds));
+            var bounds = Camera.main.pixelRect.size;
+            var w = Camera.main.ScreenToWorldPoint(bounds);
             // The player rises to the parked height used by init, 0.6 above the top edge.
             if (transform.position.y < w.y + 0.6f) {
                 transform.position += Vector3.up * Time.deltaTime * 3f;
@@ -223,8 +223,8 @@ public class Player2 : MonoBehaviour
         can_move = false;
         is_teleporting_in = true;
 
-        var bounds = ((Vector2)Camera.main.pixelRect.size);
-        var w = ((Vector2)Camera.main.ScreenToWorldPoint(bounds));
+        var bounds = Camera.main.pixelRect.size;
+        var w = Camera.main.ScreenToWorldPoint(bounds);
 
         // Teleporting starts from the top screen edge at x 0.
         Vector3 position = new Vector3(0, w.y, 0);

@@ -15,7 +15,7 @@ public class TreeScroller : MonoBehaviour {
 
     // Find the right edge of screen in world space
     Vector2 scr = Camera.main.pixelRect.size;
-    Vector2 max_b = (Vector2) Camera.main.ScreenToWorldPoint(scr);
+    Vector2 max_b = Camera.main.ScreenToWorldPoint(scr);
 
     float x_pos = max_b.x + x_offset;
     // Mirrors the right edge, assuming the camera is centred on x=0.
