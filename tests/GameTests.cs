@@ -9,7 +9,7 @@ using Xunit;
 // The engine's state is static: the tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Each job played through the scene that example/ builds, from an input script.</summary>
+/// <summary>Each part of the game played through the scene that example/ builds, from an input script.</summary>
 public class GameTests
 {
     /// <summary>Plays the input lines and returns the trace.</summary>
